@@ -42,14 +42,14 @@ namespace BrataVex.Tests
         public void AdminAccounts()
         {
             string name = Guid.NewGuid().ToString();
+            adminbll.add(conn, new admin { username = "other", password = "p0", usertype = "editor" });
             Assert.Equal(1, adminbll.add(conn, new admin { username = name, password = "p1", usertype = "editor" }));
             int userid = (int)Row(adminbll.getadmintable(conn), "username", name)["userid"];
             Assert.Equal(1, adminbll.update(conn, new admin { userid = userid, username = name, password = "p2", usertype = "chief" }));
             DataRow row = Row(adminbll.getadmintable(conn), "userid", userid);
             Assert.Equal(("p2", "chief"), ((string)row["password"], (string)row["usertype"]));
-            DataRow first = adminbll.getadmintable(conn).Rows[0];
-            admin detail = adminbll.getadmindetail(conn, new admin());
-            Assert.Equal((first["userid"], first["username"], first["password"]), ((object)detail.userid, (object)detail.username, (object)detail.password));
+            admin detail = adminbll.getadmindetail(conn, new admin { userid = userid });
+            Assert.Equal((userid, name, "p2", "chief"), (detail.userid, detail.username, detail.password, detail.usertype));
             Assert.Equal(1, adminbll.delete(conn, userid.ToString()));
             Assert.Empty(adminbll.getadmintable(conn).Select($"userid = {userid}"));
         }

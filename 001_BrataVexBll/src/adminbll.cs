@@ -36,7 +36,8 @@ namespace BrataVex.Bll
         }
         public static admin getadmindetail(SqlConnection conn,admin model)
         {
-            SqlDataAdapter a = new SqlDataAdapter("select [userid],[username],[password],[usertype] from admin", conn);
+            SqlDataAdapter a = new SqlDataAdapter("select [userid],[username],[password],[usertype] from admin where userid=@userid", conn);
+            a.SelectCommand.Parameters.AddWithValue("@userid", model.userid);
             DataTable tmp = new DataTable();
             a.Fill(tmp);
             if (tmp.Rows.Count > 0)
