@@ -1,5 +1,5 @@
 // The library's example: dotnet run --project example -- "CONNECTION-STRING"
-// Calls each job once on sample data of its own and prints what comes back.
+// Calls each part of the library once on sample data of its own and prints what comes back.
 using System;
 using System.Data;
 using System.Data.SqlClient;

@@ -24,11 +24,11 @@ namespace BrataVex.Tests
         }
     }
 
-    public class JobTests : IClassFixture<Database>, IDisposable
+    public class BllTests : IClassFixture<Database>, IDisposable
     {
         readonly SqlConnection conn;
 
-        public JobTests(Database database)
+        public BllTests(Database database)
         {
             conn = new SqlConnection(database.ConnectionString);
             conn.Open();
